@@ -1,0 +1,11 @@
+namespace Fenrobex.CutLog.Simplex
+{
+    /// <summary>
+    /// Direction of the optimisation in NewSimplexAlgorithm.Transform.
+    /// </summary>
+    public enum TransformType
+    {
+        Max,
+        Min,
+    }
+}
