@@ -45,14 +45,14 @@ namespace Fenrobex.CutLog.Config
         }
 
         /// <summary>
-        /// Looks for arona.fdb under the machine-wide shell folders first, then under the current
+        /// Looks for quarotix.fdb under the machine-wide shell folders first, then under the current
         /// user's; the config file is placed in the folder of the first one found. Returns null
         /// when neither exists.
         /// </summary>
         private string getConfigFullFileName()
         {
             RegistryKey reg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\arona.fdb";
+            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
 
             if (System.IO.File.Exists(databaseFnm))
             {
@@ -60,7 +60,7 @@ namespace Fenrobex.CutLog.Config
             }
 
             reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\arona.fdb";
+            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
 
             if (System.IO.File.Exists(databaseFnm))
             {
