@@ -75,15 +75,15 @@ namespace Loader
                 {
                     dotnetVersion = "4.6 or newer";
                 }
-                if (intKey >= 379893)
+                else if (intKey >= 379893)
                 {
                     dotnetVersion = "4.5.2 or later";
                 }
-                if (intKey >= 378675)
+                else if (intKey >= 378675)
                 {
                     dotnetVersion = "4.5.1 or later";
                 }
-                if (intKey >= 378389)
+                else if (intKey >= 378389)
                 {
                     dotnetVersion = "4.5 or later";
                 }

@@ -1,0 +1,88 @@
+using System.Data.SQLite;
+using System.IO;
+using Fenrobex.CutLog.Config;
+using Xunit;
+
+namespace CutLog.Tests
+{
+    // Job C1: the settings store in cutlog_config.db.
+    public class ConfigSQLiteTests
+    {
+        public ConfigSQLiteTests()
+        {
+            Host.ResetConfig();
+        }
+
+        [Fact]
+        public void ValuesAreStoredAsBase64AndReadBack()
+        {
+            var config = new ConfigSQLite();
+            Assert.False(config.ParamExists(ConfigValues.BackupFolder));
+            Assert.Null(config[ConfigValues.BackupFolder]);
+
+            config[ConfigValues.BackupFolder] = "C:\\zálohy";
+            config[ConfigValues.AutoBackup] = "1";
+            config[ConfigValues.BackupFolder] = "D:\\backup";
+
+            Assert.Equal("D:\\backup", new ConfigSQLite()[ConfigValues.BackupFolder]);
+            using (var cnn = new SQLiteConnection("DATASOURCE=" + Path.Combine(Host.DataFolder, "cutlog_config.db")))
+            {
+                cnn.Open();
+                var cmd = cnn.CreateCommand();
+                cmd.CommandText = "select count(*), max(VALUE) from config where ID = " + (int)ConfigValues.AutoBackup;
+                using (var reader = cmd.ExecuteReader())
+                {
+                    reader.Read();
+                    Assert.Equal(1L, reader.GetInt64(0));
+                    Assert.Equal("MQ==", reader.GetString(1));
+                }
+            }
+        }
+
+        [Fact]
+        public void AStoredNullExistsAndReadsAsNull()
+        {
+            var config = new ConfigSQLite();
+            config[ConfigValues.LastBackup] = null;
+            Assert.True(config.ParamExists(ConfigValues.LastBackup));
+            Assert.Null(config[ConfigValues.LastBackup]);
+
+            config[ConfigValues.LastBackup] = "x";
+            config[ConfigValues.LastBackup] = null;
+            Assert.True(config.ParamExists(ConfigValues.LastBackup));
+            Assert.Null(config[ConfigValues.LastBackup]);
+        }
+
+        [Fact]
+        public void ConvertMovesTheLegacyValuesInAndDeletesTheFile()
+        {
+            string legacy = Path.Combine(Host.TempFolder(), "CutLog.config");
+            File.WriteAllText(legacy, "<CutLogConfig/>");
+
+            new ConfigSQLite().Convert("srv:3050", "quarotix", true, legacy);
+
+            Assert.False(File.Exists(legacy));
+            var config = new ConfigSQLite();
+            Assert.Equal("srv:3050", config[ConfigValues.ConnectionServer]);
+            Assert.Equal("quarotix", config[ConfigValues.ConnectionDbAlias]);
+            Assert.Equal("1", config[ConfigValues.ModernUI]);
+        }
+
+        [Fact]
+        public void EveryNameOfASettingIsTheSameStoredValue()
+        {
+            var config = new ConfigSQLite();
+            config[ConfigValues.ConnectionServer] = "srv";
+            config[ConfigValues.DatabaseAlias] = "alias";
+            config[ConfigValues.IsModernUI] = "1";
+            config[ConfigValues.Key] = "key";
+
+            Assert.Equal("srv", config[ConfigValues.Server]);
+            Assert.Equal("srv", config[ConfigValues.DBConnectionString1]);
+            Assert.Equal("alias", config[ConfigValues.ConnectionDbAlias]);
+            Assert.Equal("alias", config[ConfigValues.DBConnectionString2]);
+            Assert.Equal("1", config[ConfigValues.ModernUI]);
+            Assert.Equal("key", config[ConfigValues.DBKey]);
+        }
+    }
+}
