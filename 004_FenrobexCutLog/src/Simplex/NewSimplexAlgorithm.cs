@@ -44,7 +44,7 @@ namespace Fenrobex.CutLog.Simplex
             for (int i = 0; i < this.maxK; i++)
             {
                 decimal num2 = this.objectiveRow[i];
-                if (((num2 < 0m && Math.Abs(num2) < b && transformType == TransformType.Max) || (num2 > 0m && num2 > b && transformType == TransformType.Min)))
+                if (((num2 < 0m && Math.Abs(num2) > b && transformType == TransformType.Max) || (num2 > 0m && num2 > b && transformType == TransformType.Min)))
                 {
                     b = Math.Abs(num2);
                     this.simplexGrid.PivotColumn = i;
