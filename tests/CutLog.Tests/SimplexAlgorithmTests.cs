@@ -44,6 +44,20 @@ namespace CutLog.Tests
         }
 
         [Fact]
+        public void RatioTestLeavesOutNegativeEntries()
+        {
+            // max x + y with x - y <= 2, x + y <= 6: y enters, and only the second row bounds it
+            var algorithm = new SimplexAlgorithm(grid(
+                new double[] { 1, -1, 1, 0, 2 },
+                new double[] { 1, 1, 0, 1, 6 },
+                new double[] { -1, -1, 0, 0, 0 }));
+
+            Assert.Equal(1, solve(algorithm, true));
+            Assert.Equal(1, algorithm.Grid.PivotRowIdx);
+            Assert.Equal(new[] { 0.0, 6, 8, 0, 6 }, algorithm.Grid.Result, new DoubleComparer());
+        }
+
+        [Fact]
         public void MinimisationReachesTheOptimum()
         {
             // min 2x + 3y with x + y >= 4, x + 3y >= 6, rows negated; the objective row holds -c

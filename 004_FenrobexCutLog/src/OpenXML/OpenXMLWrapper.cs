@@ -392,12 +392,11 @@ namespace Fenrobex.CutLog.OpenXML
 				Cell refCell = null;
 				foreach (Cell cell in row.Elements<Cell>())
 				{
-					if (cell.CellReference.Value.Length == cellReference.Length)
+					if (cell.CellReference.Value.Length >= cellReference.Length)
                     {
-						// Only references of the same length are compared, case-insensitively, so
-						// a cell whose reference is longer or shorter never becomes the insertion
-						// point.
-						if (string.Compare(cell.CellReference.Value, cellReference, true) > 0)
+						// In one row a longer reference has more column letters, so it comes
+						// later; references of the same length are compared case-insensitively.
+						if (cell.CellReference.Value.Length > cellReference.Length || string.Compare(cell.CellReference.Value, cellReference, true) > 0)
                         {
 							refCell = cell;
 							break;

@@ -70,9 +70,9 @@ namespace Fenrobex.CutLog.Simplex
                 {
                     SimplexGridRow sgRow = _grid.Rows[i];
 
-                    // Skips only the objective row and zero entries in the pivot column. The ratio
-                    // is the free term over that entry.
-                    if (false == sgRow.IsObjective && sgRow[_grid.PivotColIdx] != 0)
+                    // Skips the objective row and entries in the pivot column that are not
+                    // positive. The ratio is the free term over that entry.
+                    if (false == sgRow.IsObjective && sgRow[_grid.PivotColIdx] > 0)
                     {
                         var t = (sgRow[sgRow.Variables.Length - 1] / sgRow[_grid.PivotColIdx]);
                         if (t < tm)
