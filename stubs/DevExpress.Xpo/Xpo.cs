@@ -1,7 +1,9 @@
 // Stand-in for DevExpress XPO (not served by any registry): only the members that
 // CutLogDBConfig's DBTools calls. It maps no objects; a data layer is a Firebird connection made
 // by FirebirdSql.Data.FirebirdClient from the XPO connection string, whose keys it accepts as
-// they are.
+// they are. The data layer holds its one connection itself, as XPO's does, so FirebirdClient's
+// pool is off: a pooled remote connection still open at exit hangs a process that has also
+// loaded the embedded engine.
 using System;
 using System.Data;
 using DevExpress.Xpo.DB;
@@ -28,7 +30,7 @@ namespace DevExpress.Xpo
 
         public static IDataLayer GetDataLayer(string connectionString, AutoCreateOption autoCreateOption)
         {
-            return new FirebirdDataLayer(new FbConnection(connectionString));
+            return new FirebirdDataLayer(new FbConnection(connectionString + ";Pooling=false"));
         }
 
         private class FirebirdDataLayer : IDataLayer

@@ -163,6 +163,10 @@ namespace CutLogDBConfig
                 btnRemote.IsChecked = true;
             }
             tabControl.SelectedIndex = btnLocal.IsChecked.Value ? 0 : 1;
+            dbPath.Text = DBPathDefault;
+            serverAddr.Text = config.ConnectionServer;
+            dbAlias.Text = config.ConnectionDbAlias;
+            btnModernUi.IsChecked = config.ModernUI;
             // Both tab headers are hidden, so the radio buttons (remoteClick) are the only way to
             // switch pages.
             tabItem1.Visibility = Visibility.Collapsed;
@@ -171,6 +175,9 @@ namespace CutLogDBConfig
 
         private void saveConfig(object sender, RoutedEventArgs e)
         {           
+            config.ConnectionServer = serverAddr.Text;
+            config.ConnectionDbAlias = dbAlias.Text;
+            config.ModernUI = btnModernUi.IsChecked == true;
             // Clearing both values in Local mode makes Window_Loaded start in Local mode next
             // time.
             if (btnLocal.IsChecked == true)
