@@ -23,9 +23,9 @@ namespace CutLog.Tests
             {
                 cnn.Open();
                 var cmd = cnn.CreateCommand();
-                cmd.CommandText = "delete from StringData; delete from Language where Id <> 1;" +
+                cmd.CommandText = "delete from StringData where Code in (11, 12, 13, 2439); delete from Language where Id = 5;" +
                     "insert into Language values (5, 'EUR', 'Dutch', 'nl-NL');" +
-                    "insert into StringData values (1, 1, 'Timber length'), (1, 2, 'Board'), (1, 3, 'Lumber pile'), (1, 2439, 'Timber or Lumber'), (5, 1, 'Lengte hout');";
+                    "insert into StringData values (1, 11, 'Timber length'), (1, 12, 'Board'), (1, 13, 'Lumber pile'), (1, 2439, 'Timber or Lumber'), (5, 11, 'Lengte hout');";
                 cmd.ExecuteNonQuery();
             }
             return true;
@@ -55,30 +55,30 @@ namespace CutLog.Tests
         public void TextsAreFoundByIdWithEnglishAsFallback()
         {
             StringTranslation rs = StringTranslation.GetInstance();
-            Assert.Equal(new[] { "Board", "Board", "Board", "Timber length" }, new[] { StringTranslation.GetString(2), StringTranslation.GetString("2"), rs[2], rs["1"] });
+            Assert.Equal(new[] { "Board", "Board", "Board", "Timber length" }, new[] { StringTranslation.GetString(12), StringTranslation.GetString("12"), rs[12], rs["11"] });
             Assert.Null(StringTranslation.GetString(99));
             Assert.Null(StringTranslation.GetString("x2"));
 
             StringTranslation.SetLanguage("nl-NL");
-            Assert.Equal("Lengte hout", StringTranslation.GetString(1));
-            Assert.Equal("Board", StringTranslation.GetString(2));
+            Assert.Equal("Lengte hout", StringTranslation.GetString(11));
+            Assert.Equal("Board", StringTranslation.GetString(12));
             Assert.Equal("nl-NL", Thread.CurrentThread.CurrentUICulture.Name);
         }
 
         [Fact]
         public void TimberAndLumberSwapExceptText2439()
         {
-            Assert.Equal(new[] { "Timber length", "Timber pile", "Timber or Lumber" }, new[] { StringTranslation.GetString(1), StringTranslation.GetString(3), StringTranslation.GetString(2439) });
+            Assert.Equal(new[] { "Timber length", "Timber pile", "Timber or Lumber" }, new[] { StringTranslation.GetString(11), StringTranslation.GetString(13), StringTranslation.GetString(2439) });
             StringTranslation.ReplaceTimberToLumber = true;
             StringTranslation.LoadStrings();
-            Assert.Equal(new[] { "Lumber length", "Lumber pile", "Timber or Lumber" }, new[] { StringTranslation.GetString(1), StringTranslation.GetString(3), StringTranslation.GetString(2439) });
+            Assert.Equal(new[] { "Lumber length", "Lumber pile", "Timber or Lumber" }, new[] { StringTranslation.GetString(11), StringTranslation.GetString(13), StringTranslation.GetString(2439) });
         }
 
         [Fact]
         public void ShowTranslateIdPutsTheIdInFront()
         {
             StringTranslation.ShowTranslateID = true;
-            Assert.Equal(new[] { "2:Board", "2:Board", "99:", "x:" }, new[] { StringTranslation.GetString(2), StringTranslation.GetString("2"), StringTranslation.GetString(99), StringTranslation.GetString("x") });
+            Assert.Equal(new[] { "12:Board", "12:Board", "99:", "x:" }, new[] { StringTranslation.GetString(12), StringTranslation.GetString("12"), StringTranslation.GetString(99), StringTranslation.GetString("x") });
         }
 
         [Fact]
@@ -93,7 +93,7 @@ namespace CutLog.Tests
             var removed = new Label { Text = "?" };
             foreach (var control in new[] { plain, kept, pattern, suffix, removed })
             {
-                translator.SetResourceTextID(control, "1");
+                translator.SetResourceTextID(control, "11");
             }
             translator.SetResourceTextID(missing, "77");
             translator.SetResourceTextID(removed, "");
@@ -103,7 +103,7 @@ namespace CutLog.Tests
             Assert.Equal(new[] { "Timber length", "Timber length", "(Timber length)", "Timber length [m]", "unchanged", "?" }, new[] { plain, kept, pattern, suffix, missing, removed }.Select(c => c.Text));
             Assert.Equal("0077", translator.GetResourceTextID(missing));
             Assert.Null(translator.GetResourceTextID(removed));
-            Assert.Equal("Board", translator[2]);
+            Assert.Equal("Board", translator[12]);
             Assert.True(translator.CanExtend(plain));
             Assert.False(translator.CanExtend("text"));
         }
