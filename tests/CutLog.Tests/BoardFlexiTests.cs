@@ -49,6 +49,19 @@ namespace CutLog.Tests
         }
 
         [Fact]
+        public void ASurplusWaneShortensTheBoardUntilTheEdgeFits()
+        {
+            var b = new BoardFlexi(140, 50, 6) { Product = new Product { MaxRounding = 20 } };
+            // SED 180, LED 240 over 6 m, face at 80 mm: 23.4 mm of wane at the small end is over
+            // 20 mm, so the board is cut back to 5 m, where the log's radius of 95 mm is over 80 mm
+            Assert.False(b.CountRounding(160, 0.5, 2, false, 0.001, 180, 240));
+            Assert.Equal(5.0, b.Length, 12);
+            Assert.True(b.IsWaney);
+            // 5 m of the plain 0.035 m3 less the wane, whose exact integral along the taper is 0.034799
+            Assert.InRange(b.Volume, 0.03475, 0.0348);
+        }
+
+        [Fact]
         public void FailuresLeaveTheBoardNotWaney()
         {
             BoardFlexi b = board();

@@ -174,8 +174,8 @@ namespace Fenrobex.CutLog.Optimization
 
                 reduceRate = reduceRate + ((ledMM - reduceRate) / length * (length - roundLength));
 
-                // Fails when the shortened end's radius is under half of D.
-                if ((D / 2) > reduceRate)
+                // Fails when the shortened end's radius is under half of D (sedMM, in length units).
+                if (sedMM > reduceRate)
                 {
                     return true;
                 }
