@@ -59,6 +59,14 @@ namespace CutLog.Tests
             new NewSimplexAlgorithm(onlyX, 1).Transform(TransformType.Max);
             Assert.Equal(new decimal[] { 1, 0, 0, 0 }, onlyX.Select(r => r[0]));
             Assert.Equal(12m, onlyX[3].Base);
+            // max x with -x <= 2: no row bounds x, so nothing is pivoted
+            var unbounded = new NewSimplexGrid
+            {
+                new NewSimplexGridRow(new decimal[] { -1, 1 }, false, 2),
+                new NewSimplexGridRow(new decimal[] { -1, 0 }, true, 0),
+            };
+            Assert.False(new NewSimplexAlgorithm(unbounded, 1).Transform(TransformType.Max));
+            Assert.Equal(new decimal[] { -1, 1 }, unbounded[0].Variables);
         }
 
         [Fact]

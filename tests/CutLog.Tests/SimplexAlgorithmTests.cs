@@ -41,6 +41,11 @@ namespace CutLog.Tests
             double[] result = algorithm.Grid.Result;
             Assert.Equal(new[] { 2.0, 6, 2, 0, 0, 36 }, result, new DoubleComparer());
             Assert.Equal("        2|        6|        2|        0|        0|       36|", algorithm.Grid.ResultToString());
+
+            // max 0.5x with x <= 4: a fractional entry enters too
+            var fractional = new SimplexAlgorithm(grid(new double[] { 1, 1, 4 }, new double[] { -0.5, 0, 0 }));
+            Assert.Equal(1, solve(fractional, true));
+            Assert.Equal(new[] { 4.0, 0, 2 }, fractional.Grid.Result, new DoubleComparer());
         }
 
         [Fact]
@@ -68,16 +73,30 @@ namespace CutLog.Tests
 
             Assert.Equal(2, solve(algorithm, false));
             Assert.Equal(new[] { 3.0, 1, 0, 0, 9 }, algorithm.Grid.Result, new DoubleComparer());
+
+            // The same with a constant -20 in the objective: the objective row is never the pivot row
+            var offset = new SimplexAlgorithm(grid(
+                new double[] { -1, -1, 1, 0, -4 },
+                new double[] { -1, -3, 0, 1, -6 },
+                new double[] { -2, -3, 0, 0, -20 }));
+            Assert.Equal(2, solve(offset, false));
+            Assert.Equal(new[] { 3.0, 1, 0, 0, -11 }, offset.Grid.Result, new DoubleComparer());
         }
 
         [Fact]
-        public void AnOptimalOrEmptyTableauIsNotTransformed()
+        public void ATableauWithoutAPivotIsNotTransformed()
         {
             Assert.Equal(0, new SimplexAlgorithm(null).Transform(true));
             var optimal = new SimplexAlgorithm(grid(new double[] { 1, 1, 4 }, new double[] { 0.5, 2, 8 }));
             Assert.Equal(0, optimal.Transform(true));
             Assert.Equal(0, optimal.Transform(false));
             Assert.Equal(0, optimal.Iterations);
+
+            // max x with -x <= 2 is unbounded; min 2x + 3y with x + y <= -4 has no solution
+            var unbounded = new SimplexAlgorithm(grid(new double[] { -1, 1, 2 }, new double[] { -1, 0, 0 }));
+            Assert.Equal(0, unbounded.Transform(true));
+            Assert.Equal(new[] { -1.0, 1, 2 }, unbounded.Grid.Rows[0].Variables);
+            Assert.Equal(0, new SimplexAlgorithm(grid(new double[] { 1, 1, 1, -4 }, new double[] { -2, -3, 0, 0 })).Transform(false));
         }
 
         private class DoubleComparer : System.Collections.Generic.IEqualityComparer<double>

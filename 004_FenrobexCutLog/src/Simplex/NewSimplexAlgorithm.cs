@@ -85,6 +85,12 @@ namespace Fenrobex.CutLog.Simplex
                     row2.W = null;
                 }
             }
+            // No row has a positive entry in the pivot column (the problem is unbounded): the grid
+            // is left as it was, apart from W.
+            if (this.simplexGrid.PivotRow == -1)
+            {
+                return false;
+            }
             // Builds the next tableau from clones. Every update then reads the old rows and the
             // PivotValue cached from them, not values that were already rescaled in place.
             List<NewSimplexGridRow> list = new List<NewSimplexGridRow>();

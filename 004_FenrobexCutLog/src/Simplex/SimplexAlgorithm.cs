@@ -49,9 +49,8 @@ namespace Fenrobex.CutLog.Simplex
                 var lastColIdx = -1; int k = 0;
                 foreach (double val in objectiveRow.Variables)
                 {
-                    // Values are truncated to int before comparing, so -0.5 counts as 0. Because
-                    // the test is <=, the later column wins among equal values.
-                    var iVal = (int)val;
+                    // Because the test is <=, the later column wins among equal values.
+                    var iVal = val;
                     if (iVal <= minMaxElem)
                     {
                         minMaxElem = iVal;
@@ -83,18 +82,20 @@ namespace Fenrobex.CutLog.Simplex
                             _grid.PivotRowIdx = i;
                     }
                 }
+                // No row bounds the entering column (the problem is unbounded): nothing is pivoted.
+                if (tm == double.MaxValue) return 0;
             }
             else
             {
                 var lastRowIdx = -1;
-                // Minimisation picks the row with the most negative free term.
+                // Minimisation picks the constraint row with the most negative free term.
                 var lastColIdx = _grid.Rows[0].Variables.Length - 1; //последняя колонка для всех строк
 
                 for (int i = 0; i < _grid.Rows.Count; i++)
                 {
                     //отриц. элемент в расчетном столбце на текущей итеррации
                     var val = _grid.Rows[i].Variables[lastColIdx];
-                    if (val <= minMaxElem)
+                    if (val <= minMaxElem && !_grid.Rows[i].IsObjective)
                     {
                         lastRowIdx = i;
                         minMaxElem = val;
@@ -121,6 +122,8 @@ namespace Fenrobex.CutLog.Simplex
                     }
                 }
 
+                // No negative entry in that row (no feasible solution): nothing is pivoted.
+                if (minRowIdx == -1) return 0;
                 _grid.PivotColIdx = minRowIdx;// не PivotRowIdx т.к. для минимизации опорный элемент найден как отношение и вычислен относ. минимального столбца, а не строки
                 _grid.PivotRowIdx = lastRowIdx;
             }
