@@ -51,7 +51,7 @@ namespace CutLog.Tests
                     Cell a1 = xlsx.InsertCellInWorksheet("A", 1, part);
                     a1.CellValue = new CellValue("0");
                     a1.DataType = CellValues.SharedString;
-                    xlsx.SheetDatas[1].Append(new Row(xlsx.ConstructCell(1.5, CellValues.Number, "A2"), xlsx.ConstructCellBodyNumber(2.25m, "B2"), xlsx.ConstructCellFormulaNumber("A2+B2", "C2"), xlsx.ConstructCell(1.5, CellValues.String, "D2")) { RowIndex = 2 });
+                    xlsx.SheetDatas[1].Append(new Row(xlsx.ConstructCell(1.5, CellValues.Number, "A2"), xlsx.ConstructCellBodyNumber(2.25m, "B2"), xlsx.ConstructCellFormulaNumber("A2+B2", "C2"), xlsx.ConstructCell(1.5, CellValues.String, "D2"), new Cell(new CellValue("0.5")) { CellReference = "E2" }) { RowIndex = 2 });
                     xlsx.InsertImage(1, png(), 2, 3);
                 }
 
@@ -67,6 +67,7 @@ namespace CutLog.Tests
                     Assert.Equal(1.5m, xlsx.GetCellValue<decimal>(xlsx._SpreadsheetDocument, cells[0]));
                     Assert.Equal(2.25, xlsx.GetCellValue<double>(xlsx._SpreadsheetDocument, cells[1]));
                     Assert.Equal("1,5", cells[3].CellValue.Text);
+                    Assert.Equal(0.5, xlsx.GetCellValue<double>(xlsx._SpreadsheetDocument, cells[4]));
                     Assert.Equal(new uint[] { 0, 1, 0 }, cells.Take(3).Select(c => c.StyleIndex.Value));
                     Assert.Equal("A2+B2", cells[2].CellFormula.Text);
                     Assert.Equal(0m, xlsx.GetCellValue<decimal>(xlsx._SpreadsheetDocument, cells[2]));

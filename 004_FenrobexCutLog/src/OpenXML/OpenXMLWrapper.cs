@@ -145,7 +145,18 @@ namespace Fenrobex.CutLog.OpenXML
 			m_objExcel.ScreenUpdating = false;
 			// With alerts off, prompts from the hidden instance do not wait for a user.
 			m_objExcel.DisplayAlerts = false;
-			Excel.Workbook m_objWorkBook = m_objExcel.Workbooks.Open(workbookPath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+			Excel.Workbook m_objWorkBook;
+			try
+			{
+				m_objWorkBook = m_objExcel.Workbooks.Open(workbookPath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+			}
+			catch
+			{
+				// A workbook that cannot be opened still quits the hidden instance; the error is
+				// passed on.
+				m_objExcel.Quit();
+				throw;
+			}
 			if (m_objWorkBook == null)
 			{
 				m_objExcel.Quit();
@@ -436,8 +447,9 @@ namespace Fenrobex.CutLog.OpenXML
 			}
 			else
 			{
-				// Any other type is converted from the raw text using the current culture.
-				return (T)Convert.ChangeType(value, typeof(T));
+				// Any other type is converted from the raw text with invariant culture, the form
+				// the file holds.
+				return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
 			}
 		}
 		protected virtual void Dispose(bool disposing)
@@ -490,6 +502,8 @@ namespace Fenrobex.CutLog.OpenXML
 			ImagePart imagePart = drawingsPart.AddImagePart(ImagePartType.Jpeg);
 			MemoryStream ms = new MemoryStream(imageData);
 			imagePart.FeedData(ms);
+			// FeedData leaves the stream at its end; the bitmap is read from the start.
+			ms.Position = 0;
 			Bitmap img = new Bitmap(ms);
 			ms.Close();
 			// 914400 is the number of EMUs per inch in DrawingML, so pixels times EMUs-per-pixel
