@@ -290,10 +290,10 @@ namespace Fenrobex.CutLog.Localization
         public static void SetLanguage(string p)
         {
 
-            // uiLanguage is set before the culture is built. An unknown name makes new CultureInfo
-            // throw, and the strings are then not reloaded.
-            uiLanguage = p;// "fi-FI"; or "en-GB" etc
+            // uiLanguage is set after the culture is built. An unknown name makes new CultureInfo
+            // throw, and the language, culture and strings then stay as they were.
             CultureInfo newCulture = new CultureInfo(p);
+            uiLanguage = p;// "fi-FI"; or "en-GB" etc
 
             //Set Culture and UICulture for current running thread 
             System.Threading.Thread.CurrentThread.CurrentCulture = newCulture;

@@ -42,7 +42,7 @@ namespace Fenrobex.CutLog.Localization {
 			InitializeComponent();
 			locId = new Dictionary<Control, int>();
 
-			if (Process.GetCurrentProcess().Equals("devenv"))
+			if (Process.GetCurrentProcess().ProcessName.Equals("devenv"))
 				return;
 
 			rs = StringTranslation.GetInstance();
