@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Stand-in for the Windows host and the CutLog installer: leaves on this Debian machine what
 # Windows and the installer leave on a PC, so that Loader.exe and the libraries run under Mono.
-#  - Mono's registry (through its own Registry API): HKLM and HKCU Shell Folders "Common AppData"
-#    = the data root ($CUTLOG_DATA_ROOT, default /var/lib/cutlog/ProgramData); HKLM NDP\v4\Full
+#  - Mono's registry (through its own Registry API): Shell Folders, HKLM "Common AppData" = the data
+#    root ($CUTLOG_DATA_ROOT, default /var/lib/cutlog/ProgramData) and HKCU "AppData" = the user's
+#    $HOME/AppData/Roaming, where nothing is installed; HKLM NDP\v4\Full
 #    DWORD "Release" = 528040, or the value given as $1, to try the update path.
 #  - <data root>/Fenrobex/CutLog/ with quarotix.fdb (Firebird) and cutlog_config.db (from the
 #    schema shipped in 004_FenrobexCutLog/src/Config/cutlog_config.sql).
@@ -19,8 +20,8 @@ fbconf=/etc/firebird/3.0
 
 setRelease='Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full").SetValue("Release", RELEASE, Microsoft.Win32.RegistryValueKind.DWord);'
 csharp -e "${setRelease/RELEASE/${1:-528040}}
-foreach (var hive in new[] { Microsoft.Win32.Registry.LocalMachine, Microsoft.Win32.Registry.CurrentUser })
-    hive.CreateSubKey(@\"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders\").SetValue(\"Common AppData\", \"$root\");"
+Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders\").SetValue(\"Common AppData\", \"$root\");
+Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@\"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders\").SetValue(\"AppData\", \"$HOME/AppData/Roaming\");"
 
 mkdir -p "$top/build"
 printf '#!/usr/bin/env bash\n# Stand-in for the .NET Framework 4.8 installer: records the release, as the real one does.\nexec csharp -e %q\n' \

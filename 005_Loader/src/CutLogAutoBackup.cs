@@ -126,23 +126,25 @@ namespace Loader
             // Side effect: sets databaseFnm, which BackupLocalDB copies. LoadConfig must run
             // first. The machine-wide folder is tried before the per-user one, and null is
             // returned when the database is in neither.
-            RegistryKey registryKey;
-
             // Try in local machine shell folder
-            registryKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
-            if (File.Exists(databaseFnm))
+            using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
             {
-                return (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + fileName;
+                databaseFnm = (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
+                if (File.Exists(databaseFnm))
+                {
+                    return (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + fileName;
+                }
             }
 
 
-            // Try in local user folder
-            registryKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
-            if (File.Exists(databaseFnm))
+            // Try in local user folder, the user's application data ("AppData")
+            using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
             {
-                return (string)registryKey.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + fileName;
+                databaseFnm = (string)registryKey.GetValue("AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
+                if (File.Exists(databaseFnm))
+                {
+                    return (string)registryKey.GetValue("AppData") + @"\Fenrobex\CutLog\" + fileName;
+                }
             }
 
             return null;

@@ -1,6 +1,8 @@
+extern alias dbconfig;
 using System.Data.SQLite;
 using System.IO;
 using Fenrobex.CutLog.Config;
+using Microsoft.Win32;
 using Xunit;
 
 namespace CutLog.Tests
@@ -66,6 +68,44 @@ namespace CutLog.Tests
             Assert.Equal("srv:3050", config[ConfigValues.ConnectionServer]);
             Assert.Equal("quarotix", config[ConfigValues.ConnectionDbAlias]);
             Assert.Equal("1", config[ConfigValues.ModernUI]);
+        }
+
+        [Fact]
+        public void ADatabaseInstalledForTheUserAloneIsFoundInItsAppData()
+        {
+            const string shellFolders = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
+            string user = Host.TempFolder();
+            Directory.CreateDirectory(Path.Combine(user, "Fenrobex", "CutLog"));
+            File.Copy(Path.Combine(Host.DataFolder, "quarotix.fdb"), Path.Combine(user, "Fenrobex", "CutLog", "quarotix.fdb"));
+            File.Copy(Path.Combine(Host.DataFolder, "cutlog_config.db"), Path.Combine(user, "Fenrobex", "CutLog", "cutlog_config.db"));
+            RegistryKey machine = Registry.LocalMachine.OpenSubKey(shellFolders, true);
+            RegistryKey current = Registry.CurrentUser.OpenSubKey(shellFolders, true);
+            object machineRoot = machine.GetValue("Common AppData");
+            object userRoot = current.GetValue("AppData");
+            try
+            {
+                machine.SetValue("Common AppData", Host.TempFolder());
+                current.SetValue("AppData", user);
+
+                new ConfigSQLite()[ConfigValues.BackupFolder] = "per user";
+                Assert.Equal("per user", new ConfigSQLite()[ConfigValues.BackupFolder]);
+                var loader = new Loader.CutLogConfig();
+                loader.LoadConfig();
+                var backup = new Loader.CutLogAutoBackup();
+                backup.LoadConfig();
+                var tool = new dbconfig::Loader.CutLogConfig();
+                tool.LoadConfig();
+                string folder = user + @"\Fenrobex\CutLog\";
+                Assert.Equal(new[] { folder + "CutLog.config", folder + "CutLogAutoBackup.config", folder + "CutLog.config" }, new[] { loader.configPath, backup.backupPath, tool.configPath });
+                Assert.Equal("per user", backup.BackupFolder);
+            }
+            finally
+            {
+                machine.SetValue("Common AppData", machineRoot);
+                current.SetValue("AppData", userRoot);
+                machine.Flush();
+                current.Flush();
+            }
         }
 
         [Fact]

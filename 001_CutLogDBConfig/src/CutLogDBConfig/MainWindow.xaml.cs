@@ -33,9 +33,8 @@ namespace CutLogDBConfig
         }
 
         /// <summary>
-        /// This tries the machine-wide Common AppData folder first, then the per-user registry
-        /// value of the same name. The last fallback under WINDIR is returned without checking that
-        /// it exists.
+        /// This tries the machine-wide Common AppData folder first, then the per-user AppData
+        /// folder. The last fallback under WINDIR is returned without checking that it exists.
         /// </summary>
         public String DBPathDefault
         {
@@ -48,7 +47,7 @@ namespace CutLogDBConfig
                     return fnm;
                 }
                 //check database file in HKEY_CURRENT_USER
-                fnm = (string)Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders").GetValue("Common AppData");
+                fnm = (string)Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders").GetValue("AppData");
                 fnm += "\\Fenrobex\\CutLog\\quarotix.fdb";
                 if (System.IO.File.Exists(fnm)) {
                     return fnm;

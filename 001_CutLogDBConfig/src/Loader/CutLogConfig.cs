@@ -116,15 +116,19 @@ namespace Loader
         private string getConfigFullFileName(string fnm)
         {
             //check config file in HKEY_LOCAL_MACHINE
-            RegistryKey shell = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\quarotix.fdb";
-            if (System.IO.File.Exists(databaseFnm))
-                return (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\" + fnm;
-            //check config file in HKEY_CURRENT_USER
-            shell = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\quarotix.fdb";
-            if (System.IO.File.Exists(databaseFnm))
-                return (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\" + fnm;
+            using (RegistryKey shell = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
+            {
+                databaseFnm = (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\quarotix.fdb";
+                if (System.IO.File.Exists(databaseFnm))
+                    return (string)shell.GetValue("Common AppData") + "\\Fenrobex\\CutLog\\" + fnm;
+            }
+            //check config file in HKEY_CURRENT_USER, the user's application data ("AppData")
+            using (RegistryKey shell = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
+            {
+                databaseFnm = (string)shell.GetValue("AppData") + "\\Fenrobex\\CutLog\\quarotix.fdb";
+                if (System.IO.File.Exists(databaseFnm))
+                    return (string)shell.GetValue("AppData") + "\\Fenrobex\\CutLog\\" + fnm;
+            }
             return null;
         }
 

@@ -45,26 +45,30 @@ namespace Fenrobex.CutLog.Config
         }
 
         /// <summary>
-        /// Looks for quarotix.fdb under the machine-wide shell folders first, then under the current
-        /// user's; the config file is placed in the folder of the first one found. Returns null
-        /// when neither exists.
+        /// Looks for quarotix.fdb under the machine-wide application data folder ("Common AppData")
+        /// first, then under the current user's ("AppData"); the config file is placed in the
+        /// folder of the first one found. Returns null when neither exists.
         /// </summary>
         private string getConfigFullFileName()
         {
-            RegistryKey reg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
-
-            if (System.IO.File.Exists(databaseFnm))
+            using (RegistryKey reg = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
             {
-                return (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + configFnm;
+                databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
+
+                if (System.IO.File.Exists(databaseFnm))
+                {
+                    return (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + configFnm;
+                }
             }
 
-            reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            databaseFnm = (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
-
-            if (System.IO.File.Exists(databaseFnm))
+            using (RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
             {
-                return (string)reg.GetValue("Common AppData") + @"\Fenrobex\CutLog\" + configFnm;
+                databaseFnm = (string)reg.GetValue("AppData") + @"\Fenrobex\CutLog\quarotix.fdb";
+
+                if (System.IO.File.Exists(databaseFnm))
+                {
+                    return (string)reg.GetValue("AppData") + @"\Fenrobex\CutLog\" + configFnm;
+                }
             }
             return null;
         }
