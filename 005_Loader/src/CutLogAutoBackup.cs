@@ -61,11 +61,11 @@ namespace Loader
                 // Read to database
                 if(convertXML)
                 {
-                    // The legacy file is deleted and its values saved to SQLite. The reads below
-                    // then take everything from SQLite, which makes SQLite the only source from
+                    // The legacy values are saved to SQLite and the file is then deleted. The reads
+                    // below take everything from SQLite, which makes SQLite the only source from
                     // here on.
-                    File.Delete(backupPath);
                     saveConfig();
+                    File.Delete(backupPath);
                 }
 
                 AutoBackup = (configSQLite[ConfigValues.AutoBackup] == "1");
@@ -87,11 +87,10 @@ namespace Loader
                     LastBackup = lb.ToLocalTime();
                 }
             }
-            catch (Exception)
+            catch (InvalidOperationException)
             {
-                // Any failure drops the legacy file so the same bad XML is not read again on the
-                // next start. The delete error is swallowed as well, including when backupPath is
-                // null.
+                // A legacy file that cannot be read is dropped so the same bad XML is not read
+                // again on the next start. The delete error is swallowed as well.
                 try
                 {
                     File.Delete(backupPath);
@@ -99,6 +98,11 @@ namespace Loader
                 catch
                 {
                 }
+            }
+            catch (Exception)
+            {
+                // Any other failure (SQLite unavailable, no database) keeps the legacy file, so
+                // the next load converts it.
             }
         }
 
@@ -162,15 +166,15 @@ namespace Loader
                     {
                         // An empty server name means a local database file. Otherwise the database
                         // is reached through the server backup tool.
-                        this.BackupLocalDB();
+                        return this.BackupLocalDB();
                     }
                     else
                     {
-                        this.BackupNetworkDB();
+                        return this.BackupNetworkDB();
                     }
                 }
-                // The backup methods catch their own errors and their result is not checked, so
-                // true means only that nothing threw here.
+                // The backup methods catch their own errors and return false on failure; with
+                // AutoBackup off there is nothing to do.
                 return true;
             }
             catch

@@ -80,10 +80,10 @@ namespace Loader
                 this.ConnectionDbAlias = configSql[ConfigValues.DatabaseAlias];
                 this.ModernUI = configSql[ConfigValues.IsModernUI] == "1";
             }
-            catch
+            catch (InvalidOperationException)
             {
-                // A failure drops the legacy XML so it is not parsed again on every start. Errors
-                // from the delete are swallowed.
+                // A legacy XML that cannot be read is dropped so it is not parsed again on every
+                // start. Errors from the delete are swallowed.
                 try
                 {
                     File.Delete(configPath);
@@ -91,6 +91,11 @@ namespace Loader
                 catch
                 {
                 }
+            }
+            catch
+            {
+                // Any other failure (SQLite unavailable, no database) keeps the legacy XML, so the
+                // next load converts it.
             }
         }
 

@@ -1,3 +1,4 @@
+extern alias dbconfig;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -41,6 +42,25 @@ namespace CutLog.Tests
             var again = new Loader.CutLogConfig();
             again.LoadConfig();
             Assert.Equal(new object[] { "localhost:3050", "quarotix", false }, new object[] { again.ConnectionServer, again.ConnectionDbAlias, again.ModernUI });
+
+            // While the store cannot be read, each legacy file stays for the next load
+            File.WriteAllText(Path.Combine(Host.DataFolder, "cutlog_config.db"), "not a database");
+            File.WriteAllText(configFile, "<CutLogConfig><ConnectionServer>srv</ConnectionServer></CutLogConfig>");
+            string legacyBackup = legacyBackupConfig(Host.TempFolder());
+            try
+            {
+                new Loader.CutLogConfig().LoadConfig();
+                new dbconfig::Loader.CutLogConfig().LoadConfig();
+                new Loader.CutLogAutoBackup().LoadConfig();
+                Assert.True(File.Exists(configFile));
+                Assert.True(File.Exists(legacyBackup));
+            }
+            finally
+            {
+                File.Delete(configFile);
+                File.Delete(legacyBackup);
+                Host.ResetConfig();
+            }
         }
 
         private static string legacyBackupConfig(string folder)
@@ -74,6 +94,10 @@ namespace CutLog.Tests
             Assert.True(new Loader.CutLogAutoBackup().DoBackup());
             Assert.Equal("made earlier today", File.ReadAllText(Path.Combine(folder, today)));
             Assert.Equal(lastBackup, new ConfigSQLite()[ConfigValues.LastBackup]);
+
+            // A backup that fails is reported
+            config[ConfigValues.BackupFolder] = Path.Combine(folder, "missing");
+            Assert.False(new Loader.CutLogAutoBackup().DoBackup());
         }
 
         [Fact]

@@ -82,12 +82,16 @@ namespace Loader
                 this.ConnectionDbAlias = configSql[Fenrobex.CutLog.Config.ConfigValues.DBConnectionString2];
                 this.ModernUI = configSql[Fenrobex.CutLog.Config.ConfigValues.ModernUI] == "1";
             }
-            catch
+            catch (InvalidOperationException)
             {
-                // Any failure deletes the XML file, so the next load skips it. A null configPath
-                // also throws here and is ignored.
+                // An XML file that cannot be read is deleted, so the next load skips it.
                 try { File.Delete(configPath); }
                 catch { }
+            }
+            catch
+            {
+                // Any other failure (SQLite unavailable, no database) keeps the XML file for the
+                // next load.
             }
         }
 		
