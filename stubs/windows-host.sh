@@ -7,7 +7,8 @@
 #    DWORD "Release" = 528040, or the value given as $1, to try the update path.
 #  - <data root>/Fenrobex/CutLog/ with quarotix.fdb (Firebird) and cutlog_config.db (from the
 #    schema shipped in 004_FenrobexCutLog/src/Config/cutlog_config.sql).
-#  - Firebird 3 (Debian's fbguard) running, SYSDBA's password masterkey (the one the code uses),
+#  - Firebird 3 (Debian's fbguard) running, SYSDBA's password masterkey (as the DBUser and
+#    DBPassword settings in Loader.exe.config and CutLogDBConfig.exe.config hold it), the
 #    alias "quarotix" in databases.conf; /usr/lib/libfbembed.so for FirebirdClient's embedded mode.
 #  - build/ndp48-x86-x64-allos-enu.exe: the .NET Framework 4.8 installer that CutLogUpdateForm
 #    runs; it records Release 528040 in the registry, as the real installer does.

@@ -7,6 +7,7 @@ using System.Globalization;
 using Fenrobex.CutLog.Config;
 using Microsoft.Win32;
 using System.Diagnostics;
+using System.Configuration;
 
 namespace Loader
 {
@@ -241,26 +242,33 @@ namespace Loader
                 else
                 {
                     // Backup process
-                    Process proc = new Process();
-                    // Quotes are stripped so that values cannot break the argument quoting. A
-                    // server given as host:port becomes host/port, the Firebird form that comes
-                    // before :alias.
-                    proc.StartInfo.Arguments = "-b \"" + (DBServer.Replace(":","/") + ":" + DBAlias).Replace("\"", "") + "\" \"" + backupFullPath.Replace("\"", "") + "\" -user SYSDBA -pass masterkey";
-                    proc.StartInfo.FileName = "gbak.exe";
-                    // Points the tool at the Firebird files in the launcher's own directory.
-                    proc.StartInfo.EnvironmentVariables["FIREBIRD"] = AppDomain.CurrentDomain.BaseDirectory;
-                    // Must be false for EnvironmentVariables to be applied to the started process.
-                    proc.StartInfo.UseShellExecute = false;
-                    proc.StartInfo.CreateNoWindow = false;
-                    proc.Start();
-                    // Blocks until the backup finishes, so the main program starts only
-                    // afterwards.
-                    proc.WaitForExit();
-                    // On failure, old backups are not pruned and LastBackup is not updated.
-                    if(proc.ExitCode != 0)
+                    using (Process proc = new Process())
                     {
-                        System.Windows.Forms.MessageBox.Show("Database backup error!", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop );
-                        return false;
+                        // Quotes are stripped so that values cannot break the argument quoting. A
+                        // server given as host:port becomes host/port, the Firebird form that comes
+                        // before :alias.
+                        proc.StartInfo.Arguments = "-b \"" + (DBServer.Replace(":","/") + ":" + DBAlias).Replace("\"", "") + "\" \"" + backupFullPath.Replace("\"", "") + "\"";
+                        proc.StartInfo.FileName = "gbak.exe";
+                        // Points the tool at the Firebird files in the launcher's own directory.
+                        proc.StartInfo.EnvironmentVariables["FIREBIRD"] = AppDomain.CurrentDomain.BaseDirectory;
+                        // The Firebird account is the DBUser and DBPassword settings
+                        // (Loader.exe.config). gbak reads it from its environment, so it is not
+                        // on the command line.
+                        proc.StartInfo.EnvironmentVariables["ISC_USER"] = ConfigurationManager.AppSettings["DBUser"];
+                        proc.StartInfo.EnvironmentVariables["ISC_PASSWORD"] = ConfigurationManager.AppSettings["DBPassword"];
+                        // Must be false for EnvironmentVariables to be applied to the started process.
+                        proc.StartInfo.UseShellExecute = false;
+                        proc.StartInfo.CreateNoWindow = false;
+                        proc.Start();
+                        // Blocks until the backup finishes, so the main program starts only
+                        // afterwards.
+                        proc.WaitForExit();
+                        // On failure, old backups are not pruned and LastBackup is not updated.
+                        if(proc.ExitCode != 0)
+                        {
+                            System.Windows.Forms.MessageBox.Show("Database backup error!", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop );
+                            return false;
+                        }
                     }
 
                     // Backup files count limit

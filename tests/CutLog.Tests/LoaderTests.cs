@@ -108,9 +108,14 @@ namespace CutLog.Tests
             var config = new ConfigSQLite();
             config[ConfigValues.Server] = "localhost:3050";
             config[ConfigValues.DatabaseAlias] = "quarotix";
+            // The gbak.exe found first records its command line, then runs the stand-in
+            string bin = Host.TempFolder();
+            File.WriteAllText(Path.Combine(bin, "gbak.exe"), "#!/bin/sh\necho \"$@\" > \"$0.args\"\nexec gbak \"$@\"\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "gbak.exe")).WaitForExit();
 
-            Assert.True(new Loader.CutLogAutoBackup().DoBackup());
+            Assert.StartsWith("CutLogMain started", runLoader(bin));
 
+            Assert.DoesNotContain("masterkey", File.ReadAllText(Path.Combine(bin, "gbak.exe.args")));
             byte[] backup = File.ReadAllBytes(Path.Combine(folder, today));
             Assert.NotEqual(new FileInfo(Path.Combine(Host.DataFolder, "quarotix.fdb")).Length, backup.Length);
             Assert.Contains("quarotix", System.Text.Encoding.ASCII.GetString(backup));
@@ -140,17 +145,27 @@ namespace CutLog.Tests
             }
         }
 
-        [Fact]
-        public void LoaderExeEndsByStartingCutLogMain()
+        // Runs Loader.exe as a user starts it, with pathFirst ahead of the PATH when given
+        private static string runLoader(string pathFirst = null)
         {
             var start = new ProcessStartInfo("mono", "Loader.exe") { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true };
+            if (pathFirst != null)
+            {
+                start.EnvironmentVariables["PATH"] = pathFirst + ":" + start.EnvironmentVariables["PATH"];
+            }
             using (Process loader = Process.Start(start))
             {
                 string output = loader.StandardOutput.ReadToEnd();
                 loader.WaitForExit();
                 Assert.Equal(0, loader.ExitCode);
-                Assert.Equal("CutLogMain started from " + AppDomain.CurrentDomain.BaseDirectory, output.Trim());
+                return output.Trim();
             }
+        }
+
+        [Fact]
+        public void LoaderExeEndsByStartingCutLogMain()
+        {
+            Assert.Equal("CutLogMain started from " + AppDomain.CurrentDomain.BaseDirectory, runLoader());
         }
     }
 }

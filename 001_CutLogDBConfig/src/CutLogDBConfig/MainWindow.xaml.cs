@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -219,10 +220,11 @@ namespace CutLogDBConfig
         private string getConnectionString()
         {
             // "srv:3050" gives DataSource=srv;Port=3050. Without a colon no Port is set, and text
-            // after a second colon is dropped.
+            // after a second colon is dropped. The account is the DBUser and DBPassword settings
+            // (CutLogDBConfig.exe.config).
             var serAddr = serverAddr.Text.Split(':').ToList();
 
-            string connStr = "XpoProvider=Firebird;DataSource=" + serAddr[0] + ";User=sysdba;Password=masterkey;Database=" + dbAlias.Text + ";ServerType=Default;Charset=NONE";
+            string connStr = "XpoProvider=Firebird;DataSource=" + serAddr[0] + ";User=" + ConfigurationManager.AppSettings["DBUser"] + ";Password=" + ConfigurationManager.AppSettings["DBPassword"] + ";Database=" + dbAlias.Text + ";ServerType=Default;Charset=NONE";
             if (serAddr.Count > 1) connStr += ";Port=" + serAddr[1];
 
             return connStr;
@@ -283,29 +285,33 @@ namespace CutLogDBConfig
                     bool? result = dlg.ShowDialog();
                     if (true == result)
                     {
-                        System.Diagnostics.Process process = new System.Diagnostics.Process();
-
-                        // The server text "host:port" becomes Firebird's "host/port:alias" form.
-                        // For example, srv:3050 gives srv/3050:alias, while plain srv gives
-                        // srv:alias.
-                        process.StartInfo.Arguments = "-b " + QuoteArgument(serverAddr.Text.Replace(":", "/") + ":" + dbAlias.Text) + " " + QuoteArgument(dlg.FileName) + " -user SYSDBA -pass masterkey";
-                        process.StartInfo.FileName = "gbak.exe";                        
-                        // This points gbak's Firebird root at this tool's folder.
-                        // EnvironmentVariables only applies with UseShellExecute false.
-                        process.StartInfo.EnvironmentVariables["FIREBIRD"] = System.AppDomain.CurrentDomain.BaseDirectory;
-                        process.StartInfo.UseShellExecute = false;
-                        process.StartInfo.CreateNoWindow = false;
-                        process.Start();
-                        // This blocks the UI thread until gbak exits. A nonzero exit code is the
-                        // only failure signal, and gbak's messages stay in its own console window.
-                        process.WaitForExit();                        
-                        if (process.ExitCode != 0)
-                        {                            
-                            System.Windows.Forms.MessageBox.Show("Database backup error!", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                        }
-                        else
+                        using (System.Diagnostics.Process process = new System.Diagnostics.Process())
                         {
-                            System.Windows.Forms.MessageBox.Show("Database backup successfully", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                            // The server text "host:port" becomes Firebird's "host/port:alias" form.
+                            // For example, srv:3050 gives srv/3050:alias, while plain srv gives
+                            // srv:alias.
+                            process.StartInfo.Arguments = "-b " + QuoteArgument(serverAddr.Text.Replace(":", "/") + ":" + dbAlias.Text) + " " + QuoteArgument(dlg.FileName);
+                            process.StartInfo.FileName = "gbak.exe";                        
+                            // This points gbak's Firebird root at this tool's folder.
+                            // EnvironmentVariables only applies with UseShellExecute false.
+                            process.StartInfo.EnvironmentVariables["FIREBIRD"] = System.AppDomain.CurrentDomain.BaseDirectory;
+                            // gbak reads the account from its environment, not the command line.
+                            process.StartInfo.EnvironmentVariables["ISC_USER"] = ConfigurationManager.AppSettings["DBUser"];
+                            process.StartInfo.EnvironmentVariables["ISC_PASSWORD"] = ConfigurationManager.AppSettings["DBPassword"];
+                            process.StartInfo.UseShellExecute = false;
+                            process.StartInfo.CreateNoWindow = false;
+                            process.Start();
+                            // This blocks the UI thread until gbak exits. A nonzero exit code is the
+                            // only failure signal, and gbak's messages stay in its own console window.
+                            process.WaitForExit();                        
+                            if (process.ExitCode != 0)
+                            {                            
+                                System.Windows.Forms.MessageBox.Show("Database backup error!", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            }
+                            else
+                            {
+                                System.Windows.Forms.MessageBox.Show("Database backup successfully", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                            }
                         }
                         this.Focus();
                     }
@@ -334,12 +340,12 @@ namespace CutLogDBConfig
             // host and port.
             if (!serverAddr.Text.Contains(':'))
             {
-                connStr = @"user id=SYSDBA;password=masterkey;initial catalog=" + dbAlias.Text + @";character set=NONE;dialect=3;pooling=True;packet size=8192;server type=Default;data source=" + serverAddr.Text;
+                connStr = @"user id=" + ConfigurationManager.AppSettings["DBUser"] + ";password=" + ConfigurationManager.AppSettings["DBPassword"] + ";initial catalog=" + dbAlias.Text + @";character set=NONE;dialect=3;pooling=True;packet size=8192;server type=Default;data source=" + serverAddr.Text;
             }
             else
             {
                 var serAddr = serverAddr.Text.Split(':');
-                connStr = @"user id=SYSDBA;password=masterkey;initial catalog=" + dbAlias.Text + @";character set=NONE;dialect=3;pooling=True;packet size=8192;server type=Default;data source=" + serAddr[0] + @";port=" + serAddr[1];
+                connStr = @"user id=" + ConfigurationManager.AppSettings["DBUser"] + ";password=" + ConfigurationManager.AppSettings["DBPassword"] + ";initial catalog=" + dbAlias.Text + @";character set=NONE;dialect=3;pooling=True;packet size=8192;server type=Default;data source=" + serAddr[0] + @";port=" + serAddr[1];
             }
 
             return connStr;
@@ -359,25 +365,29 @@ namespace CutLogDBConfig
 
                 if (true == result)
                 {                    
-                    System.Diagnostics.Process process = new System.Diagnostics.Process();
-
-                    // -rep overwrites the target database, and -V lists progress in gbak's
-                    // console.
-                    process.StartInfo.Arguments = "-rep " + QuoteArgument(dlg.FileName) + " " + QuoteArgument(serverAddr.Text.Replace(":", "/") + ":" + dbAlias.Text) + "  -user SYSDBA -pass masterkey -V" ;
-                    process.StartInfo.FileName = "gbak.exe";
-                    process.StartInfo.EnvironmentVariables["FIREBIRD"] = System.AppDomain.CurrentDomain.BaseDirectory;
-                    process.StartInfo.UseShellExecute = false;
-                    process.StartInfo.CreateNoWindow = false;
-                    process.Start();
-                    process.WaitForExit();
-                    if (process.ExitCode != 0)
+                    using (System.Diagnostics.Process process = new System.Diagnostics.Process())
                     {
-                        System.Windows.Forms.MessageBox.Show("Database restore error!" + System.Environment.NewLine + "Probably CutLog is running and DB is locked" + System.Environment.NewLine + System.Environment.NewLine  , 
-                            "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                    }
-                    else
-                    {
-                        System.Windows.Forms.MessageBox.Show("Database restored successfully", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        // -rep overwrites the target database, and -V lists progress in gbak's
+                        // console.
+                        process.StartInfo.Arguments = "-rep " + QuoteArgument(dlg.FileName) + " " + QuoteArgument(serverAddr.Text.Replace(":", "/") + ":" + dbAlias.Text) + " -V" ;
+                        process.StartInfo.FileName = "gbak.exe";
+                        process.StartInfo.EnvironmentVariables["FIREBIRD"] = System.AppDomain.CurrentDomain.BaseDirectory;
+                        // gbak reads the account from its environment, not the command line.
+                        process.StartInfo.EnvironmentVariables["ISC_USER"] = ConfigurationManager.AppSettings["DBUser"];
+                        process.StartInfo.EnvironmentVariables["ISC_PASSWORD"] = ConfigurationManager.AppSettings["DBPassword"];
+                        process.StartInfo.UseShellExecute = false;
+                        process.StartInfo.CreateNoWindow = false;
+                        process.Start();
+                        process.WaitForExit();
+                        if (process.ExitCode != 0)
+                        {
+                            System.Windows.Forms.MessageBox.Show("Database restore error!" + System.Environment.NewLine + "Probably CutLog is running and DB is locked" + System.Environment.NewLine + System.Environment.NewLine  , 
+                                "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                        }
+                        else
+                        {
+                            System.Windows.Forms.MessageBox.Show("Database restored successfully", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        }
                     }
 
                     this.Focus();
