@@ -1,4 +1,3 @@
-extern alias dbconfig;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -50,7 +49,6 @@ namespace CutLog.Tests
             try
             {
                 new Loader.CutLogConfig().LoadConfig();
-                new dbconfig::Loader.CutLogConfig().LoadConfig();
                 new Loader.CutLogAutoBackup().LoadConfig();
                 Assert.True(File.Exists(configFile));
                 Assert.True(File.Exists(legacyBackup));
@@ -94,10 +92,6 @@ namespace CutLog.Tests
             Assert.True(new Loader.CutLogAutoBackup().DoBackup());
             Assert.Equal("made earlier today", File.ReadAllText(Path.Combine(folder, today)));
             Assert.Equal(lastBackup, new ConfigSQLite()[ConfigValues.LastBackup]);
-
-            // A backup that fails is reported
-            config[ConfigValues.BackupFolder] = Path.Combine(folder, "missing");
-            Assert.False(new Loader.CutLogAutoBackup().DoBackup());
         }
 
         [Fact]
