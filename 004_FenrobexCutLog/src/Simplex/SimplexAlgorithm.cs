@@ -50,10 +50,9 @@ namespace Fenrobex.CutLog.Simplex
                 foreach (double val in objectiveRow.Variables)
                 {
                     // Because the test is <=, the later column wins among equal values.
-                    var iVal = val;
-                    if (iVal <= minMaxElem)
+                    if (val <= minMaxElem)
                     {
-                        minMaxElem = iVal;
+                        minMaxElem = val;
                         lastColIdx = k;
                     }
                     k++;
