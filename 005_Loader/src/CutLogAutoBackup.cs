@@ -71,8 +71,8 @@ namespace Loader
 
                 AutoBackup = (configSQLite[ConfigValues.AutoBackup] == "1");
                 BackupFolder = configSQLite[ConfigValues.BackupFolder];
-                DBServer = configSQLite[ConfigValues.Server];
-                DBAlias = configSQLite[ConfigValues.DatabaseAlias];
+                DBServer = configSQLite[ConfigValues.ConnectionServer];
+                DBAlias = configSQLite[ConfigValues.ConnectionDbAlias];
                 // Defaults to 1 when the key is missing. A stored value that does not parse gives
                 // 0, because TryParse writes 0 on failure.
                 int count = 1;

@@ -76,9 +76,9 @@ namespace Loader
                 }
 
                 // Get values from SQLite
-                this.ConnectionServer = configSql[ConfigValues.Server];
-                this.ConnectionDbAlias = configSql[ConfigValues.DatabaseAlias];
-                this.ModernUI = configSql[ConfigValues.IsModernUI] == "1";
+                this.ConnectionServer = configSql[ConfigValues.ConnectionServer];
+                this.ConnectionDbAlias = configSql[ConfigValues.ConnectionDbAlias];
+                this.ModernUI = configSql[ConfigValues.ModernUI] == "1";
             }
             catch (InvalidOperationException)
             {
@@ -101,9 +101,9 @@ namespace Loader
 
         public void SaveConfig()
         {
-            configSql[ConfigValues.Server] = this.ConnectionServer;
-            configSql[ConfigValues.DatabaseAlias] = this.ConnectionDbAlias;
-            configSql[ConfigValues.IsModernUI] = this.ModernUI ? "1" : "0";
+            configSql[ConfigValues.ConnectionServer] = this.ConnectionServer;
+            configSql[ConfigValues.ConnectionDbAlias] = this.ConnectionDbAlias;
+            configSql[ConfigValues.ModernUI] = this.ModernUI ? "1" : "0";
         }
 
         public void Dispose()

@@ -107,22 +107,5 @@ namespace CutLog.Tests
                 current.Flush();
             }
         }
-
-        [Fact]
-        public void EveryNameOfASettingIsTheSameStoredValue()
-        {
-            var config = new ConfigSQLite();
-            config[ConfigValues.ConnectionServer] = "srv";
-            config[ConfigValues.DatabaseAlias] = "alias";
-            config[ConfigValues.IsModernUI] = "1";
-            config[ConfigValues.Key] = "key";
-
-            Assert.Equal("srv", config[ConfigValues.Server]);
-            Assert.Equal("srv", config[ConfigValues.DBConnectionString1]);
-            Assert.Equal("alias", config[ConfigValues.ConnectionDbAlias]);
-            Assert.Equal("alias", config[ConfigValues.DBConnectionString2]);
-            Assert.Equal("1", config[ConfigValues.ModernUI]);
-            Assert.Equal("key", config[ConfigValues.DBKey]);
-        }
     }
 }

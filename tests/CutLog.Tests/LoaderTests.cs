@@ -100,8 +100,8 @@ namespace CutLog.Tests
             string folder = Host.TempFolder();
             legacyBackupConfig(folder);
             var config = new ConfigSQLite();
-            config[ConfigValues.Server] = "localhost:3050";
-            config[ConfigValues.DatabaseAlias] = "quarotix";
+            config[ConfigValues.ConnectionServer] = "localhost:3050";
+            config[ConfigValues.ConnectionDbAlias] = "quarotix";
             // The gbak.exe found first records its command line, then runs the stand-in
             string bin = Host.TempFolder();
             File.WriteAllText(Path.Combine(bin, "gbak.exe"), "#!/bin/sh\necho \"$@\" > \"$0.args\"\nexec gbak \"$@\"\n");

@@ -78,8 +78,8 @@ namespace Loader
                     }
                     catch { }
                 }
-				this.ConnectionServer = configSql[Fenrobex.CutLog.Config.ConfigValues.DBConnectionString1];
-                this.ConnectionDbAlias = configSql[Fenrobex.CutLog.Config.ConfigValues.DBConnectionString2];
+				this.ConnectionServer = configSql[Fenrobex.CutLog.Config.ConfigValues.ConnectionServer];
+                this.ConnectionDbAlias = configSql[Fenrobex.CutLog.Config.ConfigValues.ConnectionDbAlias];
                 this.ModernUI = configSql[Fenrobex.CutLog.Config.ConfigValues.ModernUI] == "1";
             }
             catch (InvalidOperationException)
@@ -101,8 +101,8 @@ namespace Loader
         /// </summary>
         public void SaveConfig()
         {            
-            configSql[Fenrobex.CutLog.Config.ConfigValues.DBConnectionString1] = this.ConnectionServer;
-            configSql[Fenrobex.CutLog.Config.ConfigValues.DBConnectionString2] = this.ConnectionDbAlias;
+            configSql[Fenrobex.CutLog.Config.ConfigValues.ConnectionServer] = this.ConnectionServer;
+            configSql[Fenrobex.CutLog.Config.ConfigValues.ConnectionDbAlias] = this.ConnectionDbAlias;
             configSql[Fenrobex.CutLog.Config.ConfigValues.ModernUI] = this.ModernUI ? "1" : "0";            
         }
 
