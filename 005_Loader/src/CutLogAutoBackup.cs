@@ -21,7 +21,6 @@ namespace Loader
         private const string backupFnm = "CutLogAutoBackup.config";
         public string backupPath;
         private ConfigSQLite configSQLite = new ConfigSQLite();
-        private string keyfnm;
         private string databaseFnm;
 
         public bool AutoBackup { get; set; }

@@ -16,7 +16,7 @@ namespace Loader
             try
             {
                 // Firstly check and update .net version if needed
-                if (!checkFor46DotVersion(out string netVersion))
+                if (!checkFor48DotVersion(out string netVersion))
                 {
                     if (MessageBox.Show($"CutLog needs .NET Framework 4.8. Your version is {netVersion}\nPress YES to install version 4.8, otherwise exit", "Missing .NET", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) != DialogResult.Yes)
                     {
@@ -26,7 +26,7 @@ namespace Loader
                     update.ShowDialog();
                     // Checked again after the update form, because the install may have been
                     // cancelled or may have failed.
-                    if (!(checkFor46DotVersion(out netVersion)))
+                    if (!(checkFor48DotVersion(out netVersion)))
                     {
                         MessageBox.Show(".NET Framework not installed, press OK to exit", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                         return;
@@ -53,7 +53,7 @@ namespace Loader
             }
         }
 
-        private static bool checkFor46DotVersion(out string dotnetVersion)
+        private static bool checkFor48DotVersion(out string dotnetVersion)
         {
             dotnetVersion = "4.0 or older version detected";
             // Reads the 32-bit registry view.

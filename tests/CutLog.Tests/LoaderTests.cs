@@ -119,7 +119,7 @@ namespace CutLog.Tests
         [Fact]
         public void RuntimeCheckNeedsRelease528040AndNamesAnOlderOne()
         {
-            var check = typeof(Loader.CutLogConfig).Assembly.GetType("Loader.Program").GetMethod("checkFor46DotVersion", BindingFlags.NonPublic | BindingFlags.Static);
+            var check = typeof(Loader.CutLogConfig).Assembly.GetType("Loader.Program").GetMethod("checkFor48DotVersion", BindingFlags.NonPublic | BindingFlags.Static);
             RegistryKey ndp = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v4\\Full\\", true);
             object release = ndp.GetValue("Release");
             try
