@@ -105,25 +105,25 @@ namespace Fenrobex.CutLog.Simplex
                 if (minMaxElem == 0) return 0;
 
                 tm = double.MaxValue;
-                var minRowIdx = -1;
+                var minColIdx = -1;
 
                 //1. найти min отношение свободного члена к отрицательному элементу строки (завис. переменной)
-                for (int iRow = 0; iRow < _grid.Rows[0].Variables.Length - 1; iRow++)
+                for (int iCol = 0; iCol < _grid.Rows[0].Variables.Length - 1; iCol++)
                 {
-                    // The indexer is [col, row], so iRow here walks columns of lastRowIdx.
-                    if (_grid[iRow, lastRowIdx] < 0 && objectiveRow[iRow] != 0)
+                    // The indexer is [col, row]: iCol walks the columns of lastRowIdx.
+                    if (_grid[iCol, lastRowIdx] < 0 && objectiveRow[iCol] != 0)
                     {
-                        var ratio = objectiveRow[iRow] / _grid[iRow, lastRowIdx];
+                        var ratio = objectiveRow[iCol] / _grid[iCol, lastRowIdx];
                         if (ratio <= tm){
                             tm = ratio;
-                            minRowIdx = iRow;//номер колонки в которой свободный элемент дает min отношение
+                            minColIdx = iCol;//номер колонки в которой свободный элемент дает min отношение
                         }
                     }
                 }
 
                 // No negative entry in that row (no feasible solution): nothing is pivoted.
-                if (minRowIdx == -1) return 0;
-                _grid.PivotColIdx = minRowIdx;// не PivotRowIdx т.к. для минимизации опорный элемент найден как отношение и вычислен относ. минимального столбца, а не строки
+                if (minColIdx == -1) return 0;
+                _grid.PivotColIdx = minColIdx;// не PivotRowIdx т.к. для минимизации опорный элемент найден как отношение и вычислен относ. минимального столбца, а не строки
                 _grid.PivotRowIdx = lastRowIdx;
             }
 
@@ -135,22 +135,22 @@ namespace Fenrobex.CutLog.Simplex
                 _grid[col, _grid.PivotRowIdx] = _grid[col, _grid.PivotRowIdx] / pivot;
 
             // все остальные элементы
-            int row0 = 0;
+            int rowIdx = 0;
             foreach (SimplexGridRow row in _grid.Rows)
             {
-                if (row0 != _grid.PivotRowIdx)
+                if (rowIdx != _grid.PivotRowIdx)
                 {
                     // Read once before the loop, because this row's pivot-column cell is
                     // overwritten inside it.
-                    var pivotCol = _grid[_grid.PivotColIdx, row0];
+                    var pivotCol = _grid[_grid.PivotColIdx, rowIdx];
                     for (int col = 0; col < row.Variables.Length; col++)
                     {
-                        var val = _grid[col, row0];
+                        var val = _grid[col, rowIdx];
                         var pivotRow = _grid[col, _grid.PivotRowIdx];
-                        _grid[col, row0] = val - pivotCol * pivotRow;
+                        _grid[col, rowIdx] = val - pivotCol * pivotRow;
                     }
                 }
-                row0++;
+                rowIdx++;
             }
             iterations++;
             return 1;//успешное преобразование
