@@ -27,26 +27,24 @@ namespace Fenrobex.CutLog.Simplex
             // ratio test.
             this.simplexGrid.ForEach(delegate (NewSimplexGridRow row)
             {
-                NewSimplexGridRow newSimplexGridRow = row;
-                decimal num = 0.0m;
-                newSimplexGridRow.W = num;
+                row.W = 0.0m;
             });
             this.objectiveRow = this.simplexGrid.Find((NewSimplexGridRow row) => row.IsObjective);
             // Resets the pivot to -1 first, so PivotValue is not recalculated from indices left
             // over from the last step.
             this.simplexGrid.PivotRow = -1;
             this.simplexGrid.PivotColumn = -1;
-            decimal b = 0m;
+            decimal best = 0m;
             if (transformType == TransformType.Min)
             {
-                b = decimal.MinValue;
+                best = decimal.MinValue;
             }
             for (int i = 0; i < this.maxK; i++)
             {
-                decimal num2 = this.objectiveRow[i];
-                if (((num2 < 0m && Math.Abs(num2) > b && transformType == TransformType.Max) || (num2 > 0m && num2 > b && transformType == TransformType.Min)))
+                decimal entry = this.objectiveRow[i];
+                if ((entry < 0m && Math.Abs(entry) > best && transformType == TransformType.Max) || (entry > 0m && entry > best && transformType == TransformType.Min))
                 {
-                    b = Math.Abs(num2);
+                    best = Math.Abs(entry);
                     this.simplexGrid.PivotColumn = i;
                 }
             }
@@ -56,33 +54,33 @@ namespace Fenrobex.CutLog.Simplex
             {
                 return false;
             }
-            b = decimal.MaxValue;
+            best = decimal.MaxValue;
             // Count - 1 leaves the last row out of the ratio test. Only a positive entry in the
             // pivot column gets a ratio, e.g. Base 12 over 4 gives W = 3. Every other row gets W =
             // null.
             for (int j = 0; j < this.simplexGrid.Count - 1; j++)
             {
-                NewSimplexGridRow row2 = this.simplexGrid[j];
-                decimal num3 = row2.Variables[this.simplexGrid.PivotColumn];
-                if (num3 > 0m)
+                NewSimplexGridRow row = this.simplexGrid[j];
+                decimal pivotColumnEntry = row.Variables[this.simplexGrid.PivotColumn];
+                if (pivotColumnEntry > 0m)
                 {
                     try
                     {
-                        row2.W = row2.Base / num3;
-                        if (row2.W < b)
+                        row.W = row.Base / pivotColumnEntry;
+                        if (row.W < best)
                         {
-                            b = row2.W.Value;
+                            best = row.W.Value;
                             this.simplexGrid.PivotRow = j;
                         }
                     }
                     catch
                     {
-                        row2.W = null;
+                        row.W = null;
                     }
                 }
                 else
                 {
-                    row2.W = null;
+                    row.W = null;
                 }
             }
             // No row has a positive entry in the pivot column (the problem is unbounded): the grid
@@ -107,15 +105,15 @@ namespace Fenrobex.CutLog.Simplex
                 }
                 else
                 {
-                    decimal num4 = this.simplexGrid[k].Variables[this.simplexGrid.PivotColumn];
+                    decimal factor = this.simplexGrid[k].Variables[this.simplexGrid.PivotColumn];
                     // Uses the pivot row's old Base divided by the pivot value. This matches the
                     // step applied to each variable below.
-                    item.Base -= num4 * this.simplexGrid[this.simplexGrid.PivotRow].Base / this.simplexGrid.PivotValue;
+                    item.Base -= factor * this.simplexGrid[this.simplexGrid.PivotRow].Base / this.simplexGrid.PivotValue;
                     for (int m = 0; m < this.simplexGrid[k].Variables.Length; m++)
                     {
                         if (m != this.simplexGrid.PivotColumn)
                         {
-                            item.Variables[m] -= num4 * this.simplexGrid[this.simplexGrid.PivotRow].Variables[m] / this.simplexGrid.PivotValue;
+                            item.Variables[m] -= factor * this.simplexGrid[this.simplexGrid.PivotRow].Variables[m] / this.simplexGrid.PivotValue;
                         }
                         else
                         {
@@ -144,12 +142,12 @@ namespace Fenrobex.CutLog.Simplex
             List<NewSimplexGridRow> list = new List<NewSimplexGridRow>();
             for (int i = 0; i < this.simplexGrid.Count; i++)
             {
-                decimal[] array = new decimal[this.simplexGrid[i].Variables.Length - n];
+                decimal[] variables = new decimal[this.simplexGrid[i].Variables.Length - n];
                 for (int j = 0; j < this.simplexGrid[i].Variables.Length - n; j++)
                 {
-                    array[j] = this.simplexGrid[i].Variables[j];
+                    variables[j] = this.simplexGrid[i].Variables[j];
                 }
-                NewSimplexGridRow item = new NewSimplexGridRow(array, this.simplexGrid[i].IsObjective, this.simplexGrid[i].Base);
+                NewSimplexGridRow item = new NewSimplexGridRow(variables, this.simplexGrid[i].IsObjective, this.simplexGrid[i].Base);
                 list.Add(item);
             }
             this.simplexGrid.Clear();

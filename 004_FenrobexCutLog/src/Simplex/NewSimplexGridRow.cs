@@ -40,14 +40,13 @@ namespace Fenrobex.CutLog.Simplex
         public override string ToString()
         {
             StringBuilder stringBuilder = new StringBuilder();
-            decimal[] variables = this.Variables;
-            foreach (decimal num in variables)
+            foreach (decimal cell in this.Variables)
             {
                 // Converted to double only for display. The stored decimals are not touched.
-                double num2 = (double)num;
-                if (num2 != 0.0)
+                double value = (double)cell;
+                if (value != 0.0)
                 {
-                    stringBuilder.Append(num2.ToString("###0.####").PadRight(1).PadLeft(9));
+                    stringBuilder.Append(value.ToString("###0.####").PadRight(1).PadLeft(9));
                 }
                 else
                 {
@@ -61,8 +60,7 @@ namespace Fenrobex.CutLog.Simplex
             stringBuilder.Append(this.IsObjective ? " 1 |" : "   |");
             stringBuilder.Append(this.Base.ToString("###0.####").PadRight(1).PadLeft(9));
             stringBuilder.Append("|");
-            decimal? w = this.W;
-            stringBuilder.Append((!w.HasValue) ? "   ---   " : w.Value.ToString("###0.####").PadRight(1).PadLeft(9));
+            stringBuilder.Append(!this.W.HasValue ? "   ---   " : this.W.Value.ToString("###0.####").PadRight(1).PadLeft(9));
             stringBuilder.Append("|");
             return stringBuilder.ToString();
         }
