@@ -125,19 +125,19 @@ namespace Fenrobex.CutLog.Optimization
                 Length = fixedLength;
             }
 
-            double ledMM = LED / decrease;
-            double sedMM = D / decrease;
+            double ledRadius = LED / decrease;
+            double sedRadius = D / decrease;
 
             double heightMain = Width / decrease;
 
-            double midledCedro = Math.Sqrt((reduceRate * reduceRate) - (heightMain * heightMain));
-            double ledCedro = Math.Sqrt((ledMM * ledMM) - (heightMain * heightMain));
+            double midledLeg = Math.Sqrt((reduceRate * reduceRate) - (heightMain * heightMain));
+            double ledLeg = Math.Sqrt((ledRadius * ledRadius) - (heightMain * heightMain));
 
-            double midsedCedro = Math.Sqrt((reduceRate * reduceRate) - (sedMM * sedMM));
-            double sedCedro = Math.Sqrt((ledMM * ledMM) - (sedMM * sedMM));
+            double midsedLeg = Math.Sqrt((reduceRate * reduceRate) - (sedRadius * sedRadius));
+            double sedLeg = Math.Sqrt((ledRadius * ledRadius) - (sedRadius * sedRadius));
 
-            double deltaRate = ((Math.Sqrt((ledMM * ledMM) - (heightMain * heightMain)) - midledCedro) / Length);
-            double surplusRate = (sedMM - midledCedro);
+            double deltaRate = ((Math.Sqrt((ledRadius * ledRadius) - (heightMain * heightMain)) - midledLeg) / Length);
+            double surplusRate = (sedRadius - midledLeg);
 
 
             // Length along the board over which the rounded edge runs; with no taper it spans the
@@ -172,27 +172,27 @@ namespace Fenrobex.CutLog.Optimization
 
                 useRate -= Length - roundLength;
 
-                reduceRate = reduceRate + ((ledMM - reduceRate) / length * (length - roundLength));
+                reduceRate = reduceRate + ((ledRadius - reduceRate) / length * (length - roundLength));
 
-                // Fails when the shortened end's radius is under half of D (sedMM, in length units).
-                if (sedMM > reduceRate)
+                // Fails when the shortened end's radius is under half of D (sedRadius).
+                if (sedRadius > reduceRate)
                 {
                     return true;
                 }
 
                 Length = roundLength;
 
-                midledCedro = Math.Sqrt((reduceRate * reduceRate) - (heightMain * heightMain));
+                midledLeg = Math.Sqrt((reduceRate * reduceRate) - (heightMain * heightMain));
 
-                midsedCedro = Math.Sqrt((reduceRate * reduceRate) - (sedMM * sedMM));
+                midsedLeg = Math.Sqrt((reduceRate * reduceRate) - (sedRadius * sedRadius));
 
-                ledCedro = Math.Sqrt((ledMM * ledMM) - (heightMain * heightMain));
+                ledLeg = Math.Sqrt((ledRadius * ledRadius) - (heightMain * heightMain));
 
-                sedCedro = Math.Sqrt((ledMM * ledMM) - (sedMM * sedMM));
+                sedLeg = Math.Sqrt((ledRadius * ledRadius) - (sedRadius * sedRadius));
             }
 
             // With fixedRound, the rounded edge must match MaxRounding within waneyTolerance.
-            if (Math.Abs(Math.Abs(sedMM - midledCedro) - maxRounding) > waneyTolerance)
+            if (Math.Abs(Math.Abs(sedRadius - midledLeg) - maxRounding) > waneyTolerance)
             {
                 if (fixedRound)
                 {
@@ -200,26 +200,24 @@ namespace Fenrobex.CutLog.Optimization
                 }
             }
 
-            double angleSED = Math.Atan(heightMain / midledCedro) * 180 / Math.PI;
-            double angleRED = Math.Atan(midsedCedro / sedMM) * 180 / Math.PI;
+            double angleSED = Math.Atan(heightMain / midledLeg) * 180 / Math.PI;
+            double angleRED = Math.Atan(midsedLeg / sedRadius) * 180 / Math.PI;
 
-            double angleLED = Math.Atan(heightMain / ledCedro) * 180 / Math.PI;
-            double angleRLED = Math.Atan(sedCedro / sedMM) * 180 / Math.PI;
+            double angleLED = Math.Atan(heightMain / ledLeg) * 180 / Math.PI;
+            double angleRLED = Math.Atan(sedLeg / sedRadius) * 180 / Math.PI;
 
             // Circular segment area (sector minus triangle) at each end, subtracted from the
             // corner triangle to leave the rounded-off area.
             double trapSED = (Math.PI * reduceRate * reduceRate * (angleSED - angleRED) / 360) - (reduceRate * reduceRate / 2 * Math.Sin(Math.PI * (angleSED - angleRED) / 180));
-            double trapLED = (Math.PI * ledMM * ledMM * (angleLED - angleRLED) / 360) - (ledMM * ledMM / 2 * Math.Sin(Math.PI * (angleLED - angleRLED) / 180));
+            double trapLED = (Math.PI * ledRadius * ledRadius * (angleLED - angleRLED) / 360) - (ledRadius * ledRadius / 2 * Math.Sin(Math.PI * (angleLED - angleRLED) / 180));
 
-            double sup = (sedMM - midledCedro) * (heightMain - midsedCedro) / 2;
-            double sup2 = (sedMM - ledCedro) * (heightMain - sedCedro) / 2;
+            double sup = (sedRadius - midledLeg) * (heightMain - midsedLeg) / 2;
+            double sup2 = (sedRadius - ledLeg) * (heightMain - sedLeg) / 2;
 
             sup = sup - trapSED;
             sup2 = sup2 - trapLED;
 
-            double DeltaI = 0;
-
-            DeltaI = VolumeI / Volume;
+            double DeltaI = VolumeI / Volume;
 
             if (Length < useRate)
             {
@@ -237,18 +235,18 @@ namespace Fenrobex.CutLog.Optimization
 
             if (SED == LED)
             {
-                DeltaSawThickness = (heightMain - midsedCedro) * Length;
-                DeltaSawWidth = (sedMM - midledCedro) * Length;
+                DeltaSawThickness = (heightMain - midsedLeg) * Length;
+                DeltaSawWidth = (sedRadius - midledLeg) * Length;
             }
             else
             {
-                DeltaSawThickness = (heightMain - midsedCedro) * useRate / 2;
-                DeltaSawWidth = (sedMM - midledCedro) * useRate / 2;
+                DeltaSawThickness = (heightMain - midsedLeg) * useRate / 2;
+                DeltaSawWidth = (sedRadius - midledLeg) * useRate / 2;
 
                 if (Length < useRate)
                 {
-                    DeltaSawThickness = DeltaSawThickness - (heightMain - sedCedro) * (useRate - Length) / 2;
-                    DeltaSawWidth = DeltaSawWidth - (sedMM - ledCedro) * (useRate - Length) / 2;
+                    DeltaSawThickness = DeltaSawThickness - (heightMain - sedLeg) * (useRate - Length) / 2;
+                    DeltaSawWidth = DeltaSawWidth - (sedRadius - ledLeg) * (useRate - Length) / 2;
                 }
             }
 
