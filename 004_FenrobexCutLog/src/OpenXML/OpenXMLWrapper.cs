@@ -215,7 +215,7 @@ namespace Fenrobex.CutLog.OpenXML
 			cell.DataType = new EnumValue<CellValues>(dataType);
 			// The enum's numeric value is used as an index into the CellFormats list built by
 			// GenerateStylesheet, so both must keep the same order.
-			cell.StyleIndex = (uint)(int)style;
+			cell.StyleIndex = (uint)style;
 			cell.CellReference = cellref;
 			cell.CellFormula = cellFormula;
 			return cell;
@@ -245,7 +245,7 @@ namespace Fenrobex.CutLog.OpenXML
 			CellFormula formula = new CellFormula(formulaText);
 			Cell cell = new Cell();
 			cell.DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.Number;
-			cell.StyleIndex = (uint)(int)style;
+			cell.StyleIndex = (uint)style;
 			cell.CellReference = cellref;
 			cell.CellFormula = formula;
 			return cell;
@@ -512,8 +512,6 @@ namespace Fenrobex.CutLog.OpenXML
 			long cx = img.Width * (long)(914400f / img.HorizontalResolution);
 			long cy = img.Height * (long)(914400f / img.VerticalResolution);
 			img.Dispose();
-			int inetId = 0;
-			int ineyId = 0;
 			uint iden;
 			if (worksheetDrawing.Descendants<Dspr.NonVisualDrawingProperties>().Count() <= 0)
 			{
@@ -523,15 +521,15 @@ namespace Fenrobex.CutLog.OpenXML
 			{
 				// Drawing ids must be unique within the part, so the next id is one past the
 				// highest existing one.
-				iden = (uint)(UInt32Value)worksheetDrawing.Descendants<Dspr.NonVisualDrawingProperties>().Max(p => p.Id.Value) + 1;
+				iden = worksheetDrawing.Descendants<Dspr.NonVisualDrawingProperties>().Max(p => p.Id.Value) + 1;
 			}
 			Dspr.OneCellAnchor oneCellAnchor = new Dspr.OneCellAnchor(
 					new Dspr.FromMarker
 					{
 						ColumnId = new Dspr.ColumnId((colNumber-1).ToString()),
 						RowId = new Dspr.RowId((rowNumber-1).ToString()),
-						ColumnOffset = new Dspr.ColumnOffset(inetId.ToString()),
-						RowOffset = new Dspr.RowOffset(ineyId.ToString())
+						ColumnOffset = new Dspr.ColumnOffset("0"),
+						RowOffset = new Dspr.RowOffset("0")
 					},
 					new Dspr.Extent()
 					{
@@ -598,7 +596,7 @@ namespace Fenrobex.CutLog.OpenXML
 				// negative number gives an empty string.
 				modulo = (dividend - 1) % 26;
 				columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-				dividend = (int)((dividend - modulo) / 26);
+				dividend = (dividend - modulo) / 26;
 			}
 
 			return columnName;

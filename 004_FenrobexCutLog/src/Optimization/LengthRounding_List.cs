@@ -14,12 +14,12 @@ namespace Fenrobex.CutLog.Optimization
         public LengthRounding_List(double[] roundingSet)
         {
             // Sorted longest first so the first match is the largest fitting length.
-            roundingList = roundingSet.ToList().OrderByDescending(a => a).ToList().ToArray();
+            roundingList = roundingSet.OrderByDescending(a => a).ToArray();
         }
 
         public LengthRounding_List(List<double> roundingSet)
         {
-            roundingList = roundingSet.OrderByDescending(a => a).ToList().ToArray();
+            roundingList = roundingSet.OrderByDescending(a => a).ToArray();
         }
 
         /// <summary>
