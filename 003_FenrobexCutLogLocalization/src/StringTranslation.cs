@@ -107,9 +107,9 @@ namespace Fenrobex.CutLog.Localization
                         {
                             if (!(reader[0] is System.DBNull))
                             {
-                                // A numeric string parses even when the enum has no such member,
-                                // so unknown ids are kept as bare numbers.
-                                LanguageCodes id = (LanguageCodes)Enum.Parse(typeof(LanguageCodes), reader.GetInt32(0).ToString());
+                                // The cast keeps an id that the enum has no member for as a bare
+                                // number.
+                                LanguageCodes id = (LanguageCodes)reader.GetInt32(0);
                                 string currency = reader.GetString(1);
                                 string name = reader.GetString(2);
                                 string code = reader.GetString(3);
@@ -154,7 +154,7 @@ namespace Fenrobex.CutLog.Localization
                     {
                         if (!(reader[0] is System.DBNull))
                         {
-                            languageCode = (LanguageCodes)Enum.Parse(typeof(LanguageCodes), reader.GetInt32(0).ToString());
+                            languageCode = (LanguageCodes)reader.GetInt32(0);
                         }
                     }
                 }
@@ -176,7 +176,7 @@ namespace Fenrobex.CutLog.Localization
                     // Text with id 2439 is kept unchanged. Every other text is swapped one way or
                     // the other, so "Lumber" becomes "Timber" whenever the flag is false.
                     if (item.Code != 2439)
-                        rsStrings[item.Code] = ReplaceTimberToLumber ? replaceTimberToLumber(item.Text.ToString()) : replaceLumberToTimber(item.Text.ToString());
+                        rsStrings[item.Code] = ReplaceTimberToLumber ? replaceTimberToLumber(item.Text) : replaceLumberToTimber(item.Text);
                     else
                         rsStrings[item.Code] = item.Text;
                 }
@@ -204,21 +204,19 @@ namespace Fenrobex.CutLog.Localization
 
         private static void loadStringsFromDB(SQLiteConnection conn, LanguageCodes uiLanguage)
         {
-            var cmd5 = conn.CreateCommand();
+            var cmd = conn.CreateCommand();
             // The enum is written as its integer, so no quoting or parameter is needed.
-            cmd5.CommandText = $"select Language_id, Code, Text from StringData where Language_id = {(int)uiLanguage}";
-            int c = 0;
-            using (var reader = cmd5.ExecuteReader())
+            cmd.CommandText = $"select Language_id, Code, Text from StringData where Language_id = {(int)uiLanguage}";
+            using (var reader = cmd.ExecuteReader())
             {
                 while (reader.Read())
                 {
                     if (!(reader[0] is System.DBNull))
                     {
-                        LanguageCodes id = (LanguageCodes)Enum.Parse(typeof(LanguageCodes), reader.GetInt32(0).ToString());
+                        LanguageCodes id = (LanguageCodes)reader.GetInt32(0);
                         int code = reader.GetInt32(1);
                         string text = reader.GetString(2);
                         StringDatas.Add(new StringData { LanguageCode = id, Code = code, Text = text });
-                        c++;
                     }
                 }
             }
@@ -256,13 +254,13 @@ namespace Fenrobex.CutLog.Localization
             if (!translate)
                 return null;
             string str = null;
-            int tmp = 0;
+            int code = 0;
             // A non-numeric id gives null.
-            if (int.TryParse(id, out tmp))
+            if (int.TryParse(id, out code))
             {
-                if (rsStrings.ContainsKey(tmp))
+                if (rsStrings.ContainsKey(code))
                 {
-                    str = rsStrings[tmp];
+                    str = rsStrings[code];
                 }
             }
             // With ShowTranslateID, a missing text shows as "id:", because null concatenates as
@@ -287,13 +285,13 @@ namespace Fenrobex.CutLog.Localization
 
         private static string uiLanguage = "en-GB";
 
-        public static void SetLanguage(string p)
+        public static void SetLanguage(string cultureName)
         {
 
             // uiLanguage is set after the culture is built. An unknown name makes new CultureInfo
             // throw, and the language, culture and strings then stay as they were.
-            CultureInfo newCulture = new CultureInfo(p);
-            uiLanguage = p;// "fi-FI"; or "en-GB" etc
+            CultureInfo newCulture = new CultureInfo(cultureName);
+            uiLanguage = cultureName;// "fi-FI"; or "en-GB" etc
 
             //Set Culture and UICulture for current running thread 
             System.Threading.Thread.CurrentThread.CurrentCulture = newCulture;

@@ -72,7 +72,7 @@ namespace Fenrobex.CutLog.Localization {
 		public virtual string GetResourceTextID(Control ctl) {
 			if (locId.ContainsKey(ctl)) {
 				// Padded to four digits: 7 gives "0007", while 12345 stays "12345".
-				return String.Format("{0:0000}", (int)locId[ctl]);
+				return String.Format("{0:0000}", locId[ctl]);
 			}
 			return null;
 		}
@@ -85,11 +85,11 @@ namespace Fenrobex.CutLog.Localization {
 		public virtual void SetResourceTextID(Control ctl, string resID) {
 			if (resID != null && resID.Length > 0) {
 
-				int tmp = 0;
-				// Non-numeric input leaves tmp at 0, so the control gets id 0.
-				int.TryParse(resID, out tmp);
+				int id = 0;
+				// Non-numeric input leaves id at 0, so the control gets id 0.
+				int.TryParse(resID, out id);
 
-				locId[ctl] = tmp;
+				locId[ctl] = id;
 
 			}
 			else {
@@ -131,42 +131,39 @@ namespace Fenrobex.CutLog.Localization {
             if (Assembly.GetEntryAssembly() == null)
 				return;
 
-			Stopwatch sw = new Stopwatch();
-			sw.Start();
 			// Iterates over a copy of the keys, so the dictionary is not enumerated while controls
 			// are being updated.
 			locId.Keys.ToList().ForEach(a => {
 				doResourceTranslate(a);
 			});
-			sw.Stop();
 		}
 
 		private void doResourceTranslate(Control ctl) {
-			string tmpStr = null;
+			string text = null;
 			int resID;
 			if (locId.TryGetValue(ctl, out resID)) {
-				tmpStr = rs[resID];
+				text = rs[resID];
                 // When no text is found, the control keeps its current text.
-                if (tmpStr != null) {
+                if (text != null) {
 
 					// allows extra "prefix / suffix" texts usable 
 					// in schemas etc
 					if (ctl.Tag is String) {
-						String tmp = ((String)ctl.Tag);
+						String tag = ((String)ctl.Tag);
 						// A Tag starting with "@" leaves the translated text unchanged.
-						if (!tmp.StartsWith("@")) {
+						if (!tag.StartsWith("@")) {
 							// Every "$" is removed and each "@" becomes the text, so a Tag of
 							// "$(@)" with the text "Length" gives "(Length)".
-							if (tmp.StartsWith("$")) // "$@" means no space in between
+							if (tag.StartsWith("$")) // "$@" means no space in between
 
-								tmpStr = tmp.Replace("$", "").Replace("@", tmpStr);
+								text = tag.Replace("$", "").Replace("@", text);
 							else
 								// sort of "manual" feature that can be used in schemas etc. 
-								tmpStr = String.Format("{0} {1}", tmpStr, ctl.Tag);
+								text = String.Format("{0} {1}", text, ctl.Tag);
 						}
 					}
 
-					ctl.Text = tmpStr;
+					ctl.Text = text;
 				}
 			}
 		}
