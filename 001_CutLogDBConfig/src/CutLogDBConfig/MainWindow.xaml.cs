@@ -79,13 +79,13 @@ namespace CutLogDBConfig
                     if (System.IO.Path.GetExtension(dlg.FileName).ToUpper() == ".ZIP")
                     {
                         // create zip
-                        using (FileStream zipCqlToOpen = new FileStream(dlg.FileName, FileMode.Create))
+                        using (FileStream zipToOpen = new FileStream(dlg.FileName, FileMode.Create))
                         {
                             // The archive is disposed before the file stream so its directory is
                             // written into the file.
-                            using (ZipArchive zipCql = new ZipArchive(zipCqlToOpen, ZipArchiveMode.Create))
+                            using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Create))
                             {
-                                zipCql.CreateEntryFromFile(dbPath.Text, System.IO.Path.GetFileName(dbPath.Text));
+                                archive.CreateEntryFromFile(dbPath.Text, System.IO.Path.GetFileName(dbPath.Text));
                             }
                         } // zip completed
                     }
