@@ -6,7 +6,7 @@
 #    $HOME/AppData/Roaming, where nothing is installed; HKLM NDP\v4\Full
 #    DWORD "Release" = 528040, or the value given as $1, to try the update path.
 #  - <data root>/Fenrobex/CutLog/ with quarotix.fdb (Firebird) and cutlog_config.db (from the
-#    schema shipped in 004_FenrobexCutLog/src/Config/cutlog_config.sql).
+#    schema shipped in Fenrobex.CutLog/Config/cutlog_config.sql).
 #  - Firebird 3 (Debian's fbguard) running, SYSDBA's password masterkey (as the DBUser and
 #    DBPassword settings in Loader.exe.config and CutLogDBConfig.exe.config hold it), the
 #    alias "quarotix" in databases.conf; /usr/lib/libfbembed.so for FirebirdClient's embedded mode.
@@ -40,7 +40,7 @@ if [ "$ISC_PASSWORD" != masterkey ]; then
     echo "alter user SYSDBA password 'masterkey';" | isql-fb -q -user SYSDBA -password "$ISC_PASSWORD" "localhost:$data/quarotix.fdb"
     sed -i 's/^ISC_PASSWORD=.*/ISC_PASSWORD="masterkey"/' "$fbconf/SYSDBA.password"
 fi
-[ -f "$data/cutlog_config.db" ] || sqlite3 "$data/cutlog_config.db" < "$top/004_FenrobexCutLog/src/Config/cutlog_config.sql"
+[ -f "$data/cutlog_config.db" ] || sqlite3 "$data/cutlog_config.db" < "$top/Fenrobex.CutLog/Config/cutlog_config.sql"
 sed -i '/^quarotix = /d' "$fbconf/databases.conf"
 echo "quarotix = $data/quarotix.fdb" >> "$fbconf/databases.conf"
 
