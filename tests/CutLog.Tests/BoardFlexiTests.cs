@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C3: BoardFlexi, a 100 x 50 mm board 4 m long on its BoardSize base.
+    // BoardFlexi, a 100 x 50 mm board 4 m long on its BoardSize base.
     public class BoardFlexiTests
     {
         private static BoardFlexi board(double maxRounding = 20)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C1: the settings store in cutlog_config.db.
+    // The settings store in cutlog_config.db.
     public class ConfigSQLiteTests
     {
         public ConfigSQLiteTests()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Jobs D1 to D3: CutLogDBConfig's DBTools on the Firebird server that stubs/windows-host.sh runs,
+    // CutLogDBConfig's DBTools on the Firebird server that stubs/windows-host.sh runs,
     // and its copy of the Loader's settings class.
     public class DBConfigTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job H1: with no licence key attached, every call answers its failure.
+    // With no licence key attached, every call answers its failure.
     public class HASPHelperClassTests
     {
         [Fact]

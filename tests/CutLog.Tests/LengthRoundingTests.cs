@@ -4,7 +4,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C2: the three ILengthRounding classes.
+    // The three ILengthRounding classes.
     public class LengthRoundingTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Jobs L1 to L4: Loader.exe's steps on the host that stubs/windows-host.sh laid out.
+    // Loader.exe's steps on the host that stubs/windows-host.sh laid out.
     public class LoaderTests
     {
         private static readonly string today = "CutLog" + DateTime.Now.ToString("yyyyMMdd") + ".cbk";

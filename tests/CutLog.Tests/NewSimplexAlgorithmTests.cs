@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C5: NewSimplexAlgorithm on decimal tableaux; the objective row comes last.
+    // NewSimplexAlgorithm on decimal tableaux; the objective row comes last.
     public class NewSimplexAlgorithmTests
     {
         // x <= 4, 2y <= 12, 3x + 2y <= 18, objective row 'sign' * (3x + 5y)

@@ -12,7 +12,7 @@ using Dspr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 
 namespace CutLog.Tests
 {
-    // Jobs C7 and C8: OpenXMLWrapper as an exporting caller uses it.
+    // OpenXMLWrapper as an exporting caller uses it.
     public class OpenXMLWrapperTests
     {
         private static byte[] png()

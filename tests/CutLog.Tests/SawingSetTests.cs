@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C6: a LogSawing_v1.0 document written and read back with XmlSerializer.
+    // A LogSawing_v1.0 document written and read back with XmlSerializer.
     public class SawingSetTests
     {
         [Fact]

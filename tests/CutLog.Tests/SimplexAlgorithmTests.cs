@@ -3,7 +3,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Job C4: SimplexAlgorithm on double tableaux; the objective row comes last.
+    // SimplexAlgorithm on double tableaux; the objective row comes last.
     public class SimplexAlgorithmTests
     {
         private static SimplexGrid grid(params double[][] rows)

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CutLog.Tests
 {
-    // Jobs T1 and T2: texts from the CutLogTran.db that the build put beside the executables, with
+    // Texts from the CutLogTran.db that the build put beside the executables, with
     // texts that these tests add before StringTranslation first loads it.
     public class TranslationTests : IDisposable
     {
